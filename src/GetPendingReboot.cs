@@ -6,8 +6,7 @@ namespace UQTLibrary
     public class GetPendingReboot
     {
         /// <summary>
-        /// Returns true whenever the client method returns any result object. The returned values
-        /// are not inspected. Any error gives false.
+        /// Returns the RebootPending value that the client method gives back. Any error gives false.
         /// </summary>
         public static void GetPending(string strcomp, out bool bolpendreboot)
         {
@@ -17,7 +16,7 @@ namespace UQTLibrary
                 var mc = new ManagementClass(string.Format(@"\\{0}\root\ccm\ClientSDK",strcomp), "CCM_ClientUtilities", null);
                 var cmObject = mc.InvokeMethod("DetermineIfRebootPending", null, null);
                 if (cmObject != null)
-                    result = true;
+                    result = (bool) cmObject["RebootPending"];
             }
             catch (Exception)
             {
