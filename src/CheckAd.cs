@@ -29,8 +29,8 @@ namespace UQTLibrary
         {
             var result = string.Empty;
             var ldapDom = "LDAP://" + ldapDomain;
-            var ldapConnection = new DirectoryEntry(ldapDom);
-            var directorySearcher = new DirectorySearcher(ldapConnection);
+            using var ldapConnection = new DirectoryEntry(ldapDom);
+            using var directorySearcher = new DirectorySearcher(ldapConnection);
             // The name is escaped before it goes into the filter, so characters like '*' or '(' in
             // it cannot widen or break the search.
             var filterName = EscapeLdapFilter(objectName);
@@ -59,7 +59,7 @@ namespace UQTLibrary
                         objectName, ldapDomain));
             }
 
-            var directoryEntry = searchResult.GetDirectoryEntry();
+            using var directoryEntry = searchResult.GetDirectoryEntry();
 
             // The result is left empty if returnValue is neither enum member.
             if (returnValue.Equals(ReturnType.DistinguishedName))
@@ -72,9 +72,6 @@ namespace UQTLibrary
             {
                 result = directoryEntry.Guid.ToString();
             }
-
-            ldapConnection.Dispose();
-            directorySearcher.Dispose();
 
             return result;
         }
@@ -130,7 +127,7 @@ namespace UQTLibrary
             {
                 var objectDn = GetObjectDistinguishedName(ObjectClass.User, ReturnType.DistinguishedName,
                     usersam.Split('\\')[1], usersam.Split('\\')[0]);
-                var dirEntry = new DirectoryEntry(objectDn);
+                using var dirEntry = new DirectoryEntry(objectDn);
                 // Each property falls back to a readable message when the directory has no value,
                 // so the caller always receives text.
                 stremail = dirEntry.Properties["Mail"].Count > 0
@@ -149,12 +146,12 @@ namespace UQTLibrary
                 strhomedrive = dirEntry.Properties["homeDrive"].Count > 0
                     ? dirEntry.Properties["homeDrive"].Value.ToString()
                     : "No Home Directory listed in AD";
-                var ctx = new PrincipalContext(ContextType.Domain);
-                var userPrincipal =
-                    new UserPrincipal(ctx, dirEntry.Properties["samAccountName"].Value.ToString(), "", false);
+                using var ctx = new PrincipalContext(ContextType.Domain);
+                using var userPrincipal =
+                    UserPrincipal.FindByIdentity(ctx, dirEntry.Properties["samAccountName"].Value.ToString());
                 // The WinNT provider path needs "DOMAIN/user", so the backslash is swapped for a
                 // slash; the expiry date is read through the ADSI user object.
-                var directoryEntry = new DirectoryEntry("WinNT://" + usersam.Replace(@"\", "/"));
+                using var directoryEntry = new DirectoryEntry("WinNT://" + usersam.Replace(@"\", "/"));
                 var myuser = (ActiveDs.IADsUser) directoryEntry.NativeObject;
                 // When the password never expires, the fixed message is returned and the expiry
                 // date from the ADSI object is not read.

@@ -85,7 +85,7 @@ namespace UQTLibrary
                         {
                             ResId = u["ResourceID"].StringValue,
                             UName =
-                                seatype == "Console Count"
+                                seatype != "Last User Logon"
                                     ? comlist[0]
                                     : string.Format("{0}\\{1}", u["LastLogonUserDomain"].StringValue,
                                         u["LastLogonUserName"].StringValue),

@@ -15,14 +15,14 @@ namespace UQTLibrary
             var result = string.Format("unable to connect to :{0}", strcomp);
             var ms = new ManagementScope(string.Format(@"\\{0}\root\cimv2", strcomp));
             var query = new SelectQuery("Win32_ComputerSystem");
-            var searcher = new ManagementObjectSearcher(ms, query);
+            using var searcher = new ManagementObjectSearcher(ms, query);
             try
             {
-                foreach (var o in searcher.Get().Cast<ManagementObject>())
+                using var results = searcher.Get();
+                foreach (var o in results.Cast<ManagementObject>())
                 {
                     result = o["UserName"].ToString();
                 }
-                searcher.Dispose();
             }
             catch (Exception)
             {

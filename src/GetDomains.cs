@@ -27,11 +27,12 @@ namespace UQTLibrary
                 }
             }
             var ns = new SelectQuery("Select * from Win32_NetworkAdapterConfiguration");
-            var mos = new ManagementObjectSearcher(ns);
+            using var mos = new ManagementObjectSearcher(ns);
+            using var results = mos.Get();
             // A suffix counts when its first label, in upper case, is a known logon domain. For
             // example "corp.example.com" gives "CORP". The domain names are stored exactly as
             // returned by the query.
-            foreach (var q in from mobj in mos.Get().Cast<ManagementBaseObject>() where mobj["DNSDomainSuffixSearchOrder"] != null select ((IEnumerable) mobj["DNSDomainSuffixSearchOrder"]).Cast<object>().Select(x => x.ToString()).ToArray() into arr from dnssufs in arr let m = new {arr, dnssufs} where doms.Contains(m.dnssufs.Split('.')[0].ToUpper()) where !domres.Contains(m.dnssufs.Split('.')[0].ToUpper()) select m.dnssufs)
+            foreach (var q in from mobj in results.Cast<ManagementBaseObject>() where mobj["DNSDomainSuffixSearchOrder"] != null select ((IEnumerable) mobj["DNSDomainSuffixSearchOrder"]).Cast<object>().Select(x => x.ToString()).ToArray() into arr from dnssufs in arr let m = new {arr, dnssufs} where doms.Contains(m.dnssufs.Split('.')[0].ToUpper()) where !domres.Contains(m.dnssufs.Split('.')[0].ToUpper()) select m.dnssufs)
             {
                 domres.Add(q.Split('.')[0].ToUpper());
             }

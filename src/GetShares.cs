@@ -18,8 +18,9 @@ namespace UQTLibrary
             {
                 var ms = new ManagementScope(string.Format(@"\\{0}\root\cimv2", strcomp));
                 var query = new SelectQuery("Win32_Share");
-                var searcher = new ManagementObjectSearcher(ms, query);
-                result = searcher.Get().Cast<ManagementObject>().Select(m => m["name"].ToString()).ToList();
+                using var searcher = new ManagementObjectSearcher(ms, query);
+                using var results = searcher.Get();
+                result = results.Cast<ManagementObject>().Select(m => m["name"].ToString()).ToList();
             }
             catch (Exception)
             {

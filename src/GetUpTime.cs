@@ -18,8 +18,9 @@ namespace UQTLibrary
             {
                 var ms = new ManagementScope(string.Format(@"\\{0}\root\cimv2",strcomp));
                 var query = new SelectQuery("Win32_OperatingSystem");
-                var searcher = new ManagementObjectSearcher(ms, query);
-                var lastBootup = searcher.Get().Cast<ManagementObject>().Select(m => m["LastBootUpTime"].ToString()).ToList();
+                using var searcher = new ManagementObjectSearcher(ms, query);
+                using var results = searcher.Get();
+                var lastBootup = results.Cast<ManagementObject>().Select(m => m["LastBootUpTime"].ToString()).ToList();
                 // The boot time is in CIM datetime format and must be converted before
                 // subtracting.
                 delta = DateTime.Now - ManagementDateTimeConverter.ToDateTime(lastBootup[0]);

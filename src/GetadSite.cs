@@ -17,9 +17,10 @@ namespace UQTLibrary
             {
                 var ms = new ManagementScope(string.Format(@"\\{0}\root\ccm\invagt", strcomp));
                 var query = new SelectQuery("ADSiteName");
-                var searcher = new ManagementObjectSearcher(ms, query);
+                using var searcher = new ManagementObjectSearcher(ms, query);
+                using var results = searcher.Get();
 
-                foreach (var o in searcher.Get().Cast<ManagementObject>())
+                foreach (var o in results.Cast<ManagementObject>())
                 {
                     result = o["ADSiteName"].ToString();
                 }

@@ -11,24 +11,37 @@ namespace System.DirectoryServices.AccountManagement
         Domain
     }
 
-    public class PrincipalContext
+    public class PrincipalContext : IDisposable
     {
         public PrincipalContext(ContextType contextType)
+        {
+        }
+
+        public void Dispose()
         {
         }
     }
 
     /// <summary>
-    /// Stands for the directory's user with that sAMAccountName.
+    /// A directory user account.
     /// </summary>
-    public class UserPrincipal
+    public class UserPrincipal : IDisposable
     {
         private readonly Dictionary<string, object> _entry;
 
-        public UserPrincipal(PrincipalContext context, string samAccountName, string password, bool enabled)
+        private UserPrincipal(Dictionary<string, object> entry)
         {
-            _entry = DirectoryData.Entries().First(e =>
-                DirectoryData.Values(e, "sAMAccountName").Contains(samAccountName, StringComparer.OrdinalIgnoreCase));
+            _entry = entry;
+        }
+
+        /// <summary>
+        /// The directory's user with that sAMAccountName, or null when there is none.
+        /// </summary>
+        public static UserPrincipal FindByIdentity(PrincipalContext context, string identityValue)
+        {
+            var entry = DirectoryData.Entries().FirstOrDefault(e =>
+                DirectoryData.Values(e, "sAMAccountName").Contains(identityValue, StringComparer.OrdinalIgnoreCase));
+            return entry == null ? null : new UserPrincipal(entry);
         }
 
         /// <summary>
@@ -42,6 +55,10 @@ namespace System.DirectoryServices.AccountManagement
         public bool IsAccountLockedOut()
         {
             return DirectoryData.Values(_entry, "lockoutTime").Any(v => v != "0");
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

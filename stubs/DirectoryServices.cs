@@ -1,6 +1,7 @@
 // Stand-in for System.DirectoryServices (LDAP and the ADSI WinNT user object), whose package throws
 // PlatformNotSupportedException off Windows: only the members that UQTLibrary calls, answering from
 // the "directory" entries of the host-data file (see Hosts.cs).
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -138,22 +139,41 @@ namespace System.DirectoryServices
 
         public SearchResult FindOne()
         {
-            return FindAll().FirstOrDefault();
+            return FindAll().Cast<SearchResult>().FirstOrDefault();
         }
 
         /// <summary>
         /// The entries of the root's subtree, in file order, that the filter matches.
         /// </summary>
-        public IEnumerable<SearchResult> FindAll()
+        public SearchResultCollection FindAll()
         {
             var root = DirectoryData.Bind(SearchRoot.Path);
-            return DirectoryData.Entries().Where(e =>
+            return new SearchResultCollection(DirectoryData.Entries().Where(e =>
                 {
                     var dn = DirectoryData.Dn(e);
                     return (string.Equals(dn, root, StringComparison.OrdinalIgnoreCase) ||
                             dn.EndsWith("," + root, StringComparison.OrdinalIgnoreCase)) && DirectoryData.Match(e, Filter);
                 })
-                .Select(e => new SearchResult(e)).ToList();
+                .Select(e => new SearchResult(e)).ToList());
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class SearchResultCollection : IEnumerable, IDisposable
+    {
+        private readonly List<SearchResult> _results;
+
+        internal SearchResultCollection(List<SearchResult> results)
+        {
+            _results = results;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _results.GetEnumerator();
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 // Stand-in for System.Management (WMI), whose package throws PlatformNotSupportedException off
 // Windows: only the members that UQTLibrary calls, answering from the "wmi" machines of the
 // host-data file (see Hosts.cs).
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -69,9 +70,29 @@ namespace System.Management
             _query = query;
         }
 
-        public IEnumerable<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
-            return Wql.Run(Hosts.Namespace(_scope.Path), _query.QueryString).Select(v => new ManagementObject(v)).ToList();
+            return new ManagementObjectCollection(Wql.Run(Hosts.Namespace(_scope.Path), _query.QueryString)
+                .Select(v => new ManagementObject(v)).ToList());
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ManagementObjectCollection : IEnumerable, IDisposable
+    {
+        private readonly List<ManagementObject> _objects;
+
+        internal ManagementObjectCollection(List<ManagementObject> objects)
+        {
+            _objects = objects;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _objects.GetEnumerator();
         }
 
         public void Dispose()

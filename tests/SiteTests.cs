@@ -38,8 +38,10 @@ namespace UQTLibrary.Tests
         [InlineData("Last User Logon", "smithson", true, @"CORP\jsmithson", "PC02", "CZC0000022", "3000")]
         [InlineData("Console Count", "jsmith", false, @"CORP\jsmith", "PC01", "CZC0000021", "5400")]
         [InlineData("Console Count", "smithson", true, @"CORP\jsmithson", "PC02", "CZC0000022", "3000")]
-        [InlineData("Primary Device", "jsmith", false, @"CORP\jsmith", "PC01", "CZC0000021", "5400")]
-        [InlineData("Primary Device", "smithson", true, @"CORP\jsmithson", "PC02", "CZC0000022", "3000")]
+        [InlineData("Primary Device", "jsmith", false, @"corp\jsmith", "PC01", "CZC0000021", "5400")]
+        [InlineData("Primary Device", "smithson", true, @"corp\jsmithson", "PC02", "CZC0000022", "3000")]
+        // The user's name is the relationship's, not that of PC01's last logon user.
+        [InlineData("Primary Device", "bwilson", false, @"corp\bwilson", "PC01", "CZC0000021", "60")]
         public void CheckusernameGivesTheOneUsersDevice(string seatype, string uname, bool fuzzy, string user,
             string comName, string serial, string consoleMin)
         {
