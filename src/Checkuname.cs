@@ -16,7 +16,7 @@ namespace UQTLibrary
         public static void Checkusername(WqlConnectionManager connection,string uname, string dom, bool fuzzy, bool rdp, string seatype, out List<User> sUsers)
         {
             var reslist = new List<string>();
-            var comlist = new List<string>();
+            var userlist = new List<string>();
             string query;
             // Inputs are escaped before being placed inside the quoted WQL strings.
             uname = EscapeWql(uname);
@@ -35,9 +35,9 @@ namespace UQTLibrary
                         reslist.Add(rid);
                         // Names are compared in upper case so case variants of one account count
                         // as a single user.
-                        if (!comlist.Contains(o["LastLogonUserDomain"].StringValue.ToUpper() + "\\" + o["LastLogonUserName"].StringValue.ToUpper()))
+                        if (!userlist.Contains(o["LastLogonUserDomain"].StringValue.ToUpper() + "\\" + o["LastLogonUserName"].StringValue.ToUpper()))
                         {
-                            comlist.Add(o["LastLogonUserDomain"].StringValue.ToUpper() + "\\" + o["LastLogonUserName"].StringValue.ToUpper());
+                            userlist.Add(o["LastLogonUserDomain"].StringValue.ToUpper() + "\\" + o["LastLogonUserName"].StringValue.ToUpper());
                         }
                     }
                     break;
@@ -50,9 +50,9 @@ namespace UQTLibrary
                     {
                         var rid = o["ResourceID"].StringValue;
                         reslist.Add(rid);
-                        if (!comlist.Contains(o["SystemConsoleUser"].StringValue))
+                        if (!userlist.Contains(o["SystemConsoleUser"].StringValue))
                         {
-                            comlist.Add(o["SystemConsoleUser"].StringValue);
+                            userlist.Add(o["SystemConsoleUser"].StringValue);
                         }
                     }
                     break;
@@ -63,9 +63,9 @@ namespace UQTLibrary
                     {
                         var rid = o["ResourceID"].StringValue;
                         reslist.Add(rid);
-                        if (!comlist.Contains(o["UniqueUserName"].StringValue))
+                        if (!userlist.Contains(o["UniqueUserName"].StringValue))
                         {
-                            comlist.Add(o["UniqueUserName"].StringValue);
+                            userlist.Add(o["UniqueUserName"].StringValue);
                         }
                     }
                     break;
@@ -73,38 +73,38 @@ namespace UQTLibrary
             var result = new List<User>();
             // With one distinct user, reslist may still hold several ResourceIDs, one per matching
             // device.
-            if (comlist.Count == 1)
+            if (userlist.Count == 1)
             {
                 foreach (var res in reslist)
                 {
                     var querystr = string.Format("select * from SMS_R_System where ResourceID = '{0}'", res);
-                    var reds = connection.QueryProcessor.ExecuteQuery(querystr);
-                    foreach (WqlResultObject u in reds)
+                    var systems = connection.QueryProcessor.ExecuteQuery(querystr);
+                    foreach (WqlResultObject u in systems)
                     {
                         var user = new User
                         {
                             ResId = u["ResourceID"].StringValue,
                             UName =
                                 seatype != "Last User Logon"
-                                    ? comlist[0]
+                                    ? userlist[0]
                                     : string.Format("{0}\\{1}", u["LastLogonUserDomain"].StringValue,
                                         u["LastLogonUserName"].StringValue),
                             ComName = u["Name"].StringValue
                         };
                         var serresults = connection.QueryProcessor.ExecuteQuery(string.Format("select * from SMS_G_System_PC_BIOS where ResourceID = '{0}'", user.ResId));
-                        foreach (WqlResultObject res1 in serresults)
+                        foreach (WqlResultObject bios in serresults)
                         {
-                            user.SerialNum = res1["SerialNumber"].StringValue;
+                            user.SerialNum = bios["SerialNumber"].StringValue;
                         }
-                        var res2 = connection.QueryProcessor.ExecuteQuery(string.Format("select * from SMS_g_system_system_console_user where ResourceID = '{0}'", user.ResId));
-                        foreach (WqlResultObject res3 in res2)
+                        var consoleresults = connection.QueryProcessor.ExecuteQuery(string.Format("select * from SMS_g_system_system_console_user where ResourceID = '{0}'", user.ResId));
+                        foreach (WqlResultObject console in consoleresults)
                         {
                             // Only the console row for this same user supplies the minute and
                             // logon counts.
-                            if (!string.Equals(user.UName, res3["SystemConsoleUser"].StringValue, StringComparison.CurrentCultureIgnoreCase))
+                            if (!string.Equals(user.UName, console["SystemConsoleUser"].StringValue, StringComparison.CurrentCultureIgnoreCase))
                                 continue;
-                            user.Consolemin = res3["TotalUserConsoleMinutes"].StringValue;
-                            user.Consolecount = res3["NumberOfConsoleLogons"].StringValue;
+                            user.Consolemin = console["TotalUserConsoleMinutes"].StringValue;
+                            user.Consolecount = console["NumberOfConsoleLogons"].StringValue;
                         }
                         // Devices with no console record for the user are left out.
                         if (user.Consolecount != null)
@@ -114,7 +114,7 @@ namespace UQTLibrary
             }
             else
             {
-                result.AddRange(comlist.Select(u => new User {UName = u}));
+                result.AddRange(userlist.Select(u => new User {UName = u}));
             }
             sUsers = result;
         }
