@@ -15,7 +15,7 @@ namespace UQTLibrary
         public static void Getcomdetails(WqlConnectionManager connection, string querystring, string uname, out List<Comsys> sComdet)
         {
             var tempuser = "";
-            var osvers = "";
+            var systemtype = "";
 
 
             var comres = new List<Comsys>();
@@ -63,26 +63,26 @@ namespace UQTLibrary
                         tempuser = cd["UserName"].StringValue;
                         comsys.Model = cd["Model"].StringValue;
                         comsys.Manu = cd["Manufacturer"].StringValue;
-                        osvers = cd["SystemType"].StringValue;
+                        systemtype = cd["SystemType"].StringValue;
                     }
 
-                var bioresults =
+                var biosresults =
                     connection.QueryProcessor.ExecuteQuery(
                         string.Format(
                             "Select * from SMS_G_System_PC_BIOS where ResourceID = '{0}'", comsys.ResId));
-                foreach (WqlResultObject b in bioresults)
+                foreach (WqlResultObject b in biosresults)
                 {
                     comsys.SerialNum = b["SerialNumber"].StringValue;
                 }
-                var osver =
+                var osresults =
                     connection.QueryProcessor.ExecuteQuery(
                         string.Format(
                             "Select * from SMS_G_System_OPERATING_SYSTEM where ResourceID = '{0}'", comsys.ResId));
-                foreach (WqlResultObject os in osver)
+                foreach (WqlResultObject os in osresults)
                 {
                     // The architecture is labelled x64 only for the exact system type "x64-based
                     // PC"; any other value is labelled x86.
-                    comsys.Os = osvers == "x64-based PC" ? string.Format("{0} x64", os["caption"].StringValue) : string.Format("{0} x86", os["caption"].StringValue);
+                    comsys.Os = systemtype == "x64-based PC" ? string.Format("{0} x64", os["caption"].StringValue) : string.Format("{0} x86", os["caption"].StringValue);
                 }
 
             }
