@@ -18,23 +18,23 @@ namespace UQTLibrary
         {
             var doms = new List<string>();
             var domres = new List<string>();
-            var domuqr = con.QueryProcessor.ExecuteQuery("select distinct LastLogonUserDomain from SMS_R_System");
-            foreach(WqlResultObject wm in domuqr)
+            var domainresults = con.QueryProcessor.ExecuteQuery("select distinct LastLogonUserDomain from SMS_R_System");
+            foreach(WqlResultObject wm in domainresults)
             {
                 if (!doms.Contains(wm.Properties["LastLogonUserDomain"].StringValue))
                 {
                     doms.Add(wm.Properties["LastLogonUserDomain"].StringValue);
                 }
             }
-            var ns = new SelectQuery("Select * from Win32_NetworkAdapterConfiguration");
-            using var mos = new ManagementObjectSearcher(ns);
-            using var results = mos.Get();
+            var query = new SelectQuery("Select * from Win32_NetworkAdapterConfiguration");
+            using var searcher = new ManagementObjectSearcher(query);
+            using var results = searcher.Get();
             // A suffix counts when its first label, in upper case, is a known logon domain. For
             // example "corp.example.com" gives "CORP". The domain names are stored exactly as
             // returned by the query.
-            foreach (var q in from mobj in results.Cast<ManagementBaseObject>() where mobj["DNSDomainSuffixSearchOrder"] != null select ((IEnumerable) mobj["DNSDomainSuffixSearchOrder"]).Cast<object>().Select(x => x.ToString()).ToArray() into arr from dnssufs in arr let m = new {arr, dnssufs} where doms.Contains(m.dnssufs.Split('.')[0].ToUpper()) where !domres.Contains(m.dnssufs.Split('.')[0].ToUpper()) select m.dnssufs)
+            foreach (var suffix in from mobj in results.Cast<ManagementBaseObject>() where mobj["DNSDomainSuffixSearchOrder"] != null select ((IEnumerable) mobj["DNSDomainSuffixSearchOrder"]).Cast<object>().Select(x => x.ToString()).ToArray() into arr from dnssuf in arr where doms.Contains(dnssuf.Split('.')[0].ToUpper()) where !domres.Contains(dnssuf.Split('.')[0].ToUpper()) select dnssuf)
             {
-                domres.Add(q.Split('.')[0].ToUpper());
+                domres.Add(suffix.Split('.')[0].ToUpper());
             }
             sDomRes = domres;
         }
