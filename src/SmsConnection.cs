@@ -24,18 +24,18 @@ namespace UQTLibrary
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
                 // If several provider locations are returned, the last one is used; with none the
                 // name stays empty.
-                foreach (ManagementObject obj in searcher.Get().Cast<ManagementObject>())
+                foreach (ManagementObject obj in searcher.Get())
                 {
                     providerMachineName = obj["Machine"].ToString();
                 }
                 //instantiate parameterized class SmsNamedValuesDictionary
                 SmsNamedValuesDictionary namedValues = new SmsNamedValuesDictionary();
                 //instantiate the parameterized WqlconnectionManager object and supply the SmsNamedValues Dictionary object as parameter
-                WqlConnectionManager orchestrator = new WqlConnectionManager(namedValues);
+                WqlConnectionManager connection = new WqlConnectionManager(namedValues);
                 //Connect to WMI provider machine where SMS Provider is installed
-                orchestrator.Connect(providerMachineName, null, null);
+                connection.Connect(providerMachineName, null, null);
                 //return the result
-                con = orchestrator;
+                con = connection;
             }
             catch (SmsException)
             {
