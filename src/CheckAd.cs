@@ -116,13 +116,6 @@ namespace UQTLibrary
         public static void CheckadUser(string usersam, out string strpwdexp, out string stracclock, out string strphnum,
             out string strmail, out string strupn, out string strhomedrv, out string strhomeltr)
         {
-            string strPasswordExpires;
-            string strLocked;
-            string strPhoneNum;
-            string stremail;
-            string strUpn;
-            string strhomedir;
-            string strhomedrive;
             try
             {
                 var objectDn = GetObjectDistinguishedName(ObjectClass.User, ReturnType.DistinguishedName,
@@ -130,20 +123,20 @@ namespace UQTLibrary
                 using var dirEntry = new DirectoryEntry(objectDn);
                 // Each property falls back to a readable message when the directory has no value,
                 // so the caller always receives text.
-                stremail = dirEntry.Properties["Mail"].Count > 0
+                strmail = dirEntry.Properties["Mail"].Count > 0
                     ? dirEntry.Properties["Mail"].Value.ToString()
                     : "No Email address listed in AD";
-                strUpn = dirEntry.Properties["userPrincipalName"].Count > 0
+                strupn = dirEntry.Properties["userPrincipalName"].Count > 0
                     ? dirEntry.Properties["userPrincipalName"].Value.ToString()
                     : "No UPN Listed in AD";
-                strPhoneNum = dirEntry.Properties["telephoneNumber"].Count > 0
+                strphnum = dirEntry.Properties["telephoneNumber"].Count > 0
                     ? dirEntry.Properties["telephoneNumber"].Value.ToString()
                     : "No Number Listed in AD";
-                strhomedir = dirEntry.Properties["homeDirectory"].Count > 0
+                strhomedrv = dirEntry.Properties["homeDirectory"].Count > 0
                     ? dirEntry.Properties["homeDirectory"].Value.ToString()
                     : "No Home Directory listed in AD";
                 // homeDrive uses the same fallback text as homeDirectory.
-                strhomedrive = dirEntry.Properties["homeDrive"].Count > 0
+                strhomeltr = dirEntry.Properties["homeDrive"].Count > 0
                     ? dirEntry.Properties["homeDrive"].Value.ToString()
                     : "No Home Directory listed in AD";
                 using var ctx = new PrincipalContext(ContextType.Domain);
@@ -155,22 +148,15 @@ namespace UQTLibrary
                 var myuser = (ActiveDs.IADsUser) directoryEntry.NativeObject;
                 // When the password never expires, the fixed message is returned and the expiry
                 // date from the ADSI object is not read.
-                strPasswordExpires = userPrincipal.PasswordNeverExpires
+                strpwdexp = userPrincipal.PasswordNeverExpires
                     ? "Password does not Expire"
                     : myuser.PasswordExpirationDate.ToString(CultureInfo.InvariantCulture);
-                strLocked = userPrincipal.IsAccountLockedOut() ? "Locked Out" : "Not Locked Out";
+                stracclock = userPrincipal.IsAccountLockedOut() ? "Locked Out" : "Not Locked Out";
             }
             catch (Exception)
             {
                 throw;
             }
-            strpwdexp = strPasswordExpires;
-            stracclock = strLocked;
-            strphnum = strPhoneNum;
-            strmail = stremail;
-            strupn = strUpn;
-            strhomedrv = strhomedir;
-            strhomeltr = strhomedrive;
         }
     }
 }
